@@ -71,8 +71,9 @@ public class TimelineManager : MonoBehaviour
 
     void Start()
     {
-        nextCountUpdateTimer = Time.time + countUpdateFrequency;
-        nextYearUpdateTimer = Time.time + yearUpdateFrequency;
+        // The class starts paused, so the timers hold time remaining until TogglePause adds Time.time.
+        nextCountUpdateTimer = countUpdateFrequency;
+        nextYearUpdateTimer = yearUpdateFrequency;
         nextTokenYear = curYear + yearsPerToken;
         nextEventYear = eventYears[nextYearEventIndex];
         nextSmallEventYear = smallEventYears[nextYearSmallEventIndex];
