@@ -42,7 +42,7 @@ public class EvolutionCreation : MonoBehaviour
     Sprite repeatImage;
 
     private DOT dot;
-    private bool smallOut = false;
+    private bool evoOut = false;
 
     void Start()
     {
@@ -69,22 +69,22 @@ public class EvolutionCreation : MonoBehaviour
 
         // Same replay scheme as the small event panel: hide, wait the 0.4 s tween, then show
         // again.
-        if (smallOut) {
-            StartCoroutine(ChangeSmall(img));
+        if (evoOut) {
+            StartCoroutine(ChangeEvo(img));
             return;
         }
-        smallOut = true;
+        evoOut = true;
 
         evoEventImage.sprite = img;
         dot.Move(evoEventScreen, new Vector2(0, 0), 0.4f);
     }
 
 
-    IEnumerator ChangeSmall(Sprite img) {
+    IEnumerator ChangeEvo(Sprite img) {
         Debug.Log("YRRRR");
         HideEvoEvent();
         yield return new WaitForSeconds(0.4f);
-        smallOut = false;
+        evoOut = false;
         PlayEvoEvent(img);
     }
 
