@@ -59,8 +59,8 @@ public class Education : MonoBehaviour
         // default startingCount, so the first mutation can be afforded.
         timeMng.curTokens = 1;
         timeMng.curRabbits = 24;
-        intMng.UpdateRabbits(24);
-        intMng.UpdateTokens(1);
+        intMng.UpdateRabbits(timeMng.curRabbits);
+        intMng.UpdateTokens(timeMng.curTokens);
         intMng.NewToken();
         EvoButton.interactable = true;
     }
